@@ -55,7 +55,7 @@ public static class Program {
 		gc.carSpawnPoints = Points("carSpawnPoint", 10);
 		gc.pickupPoints = Points("pickupPoint", 6);
 		gc.enemyPrefabs = new Transform[] { Enemy("car", "enemy"), Enemy("thug", "Untagged") };
-		gc.pickupPrefabs = new Transform[] { Prefab("gun", "gun", 0.5f), Prefab("life", "life", 0.5f), Prefab("bonus", "bonus", 0.5f) };
+		gc.pickupPrefabs = new Transform[] { Prefab("gun", "gun", 1), Prefab("life", "life", 1), Prefab("bonus", "bonus", 1) };
 		foreach (Transform item in gc.pickupPrefabs) ((Collider)item.GetComponent(typeof(Collider))).isTrigger = true;
 		gc.initialEnemySpawnTime = 3;
 		return gc;
