@@ -23,7 +23,6 @@ public static class Program {
 		return t;
 	}
 
-	// four points at the corners of a square around the level's middle
 	static Transform Points (string name, float d) {
 		Transform t = Make(name).transform;
 		foreach (float x in new[] { -d, d }) foreach (float z in new[] { -d, d }) t.children.Add(Make(name, x: x, z: z).transform);
@@ -32,7 +31,7 @@ public static class Program {
 
 	public static GameController BuildScene () {
 		Engine.Reset();
-		GameObject player = Make("Player", "Player", 0.5f), gun = Make("gun");
+		GameObject player = Make("Player", "Player", 0.5f), gun = Make("gun", "Untagged", 0.1f);
 		gun.active = false;
 		player.transform.children.Add(gun.transform);
 		Transform bullet = Prefab("bullet", "bullet", 0.2f);

@@ -127,7 +127,8 @@ namespace UnityEngine {
 	}
 
 	public class Transform : Component, IEnumerable {
-		public Vector3 position;
+		Vector3 at;
+		public Vector3 position { get => at; set { foreach (Transform t in children) t.position += value - at; at = value; } }
 		public Quaternion rotation;
 		public List<Transform> children = new();
 		public IEnumerator GetEnumerator () => children.GetEnumerator();
@@ -198,8 +199,8 @@ namespace UnityEngine {
 
 	public static class GUI {
 		public static Color color;
-		public static void Box (Rect r, string text, GUIStyle style) { Draw("Box", r, text, style); }
-		public static void Label (Rect r, string text, GUIStyle style) { Draw("Label", r, text, style); }
+		public static void Box (Rect r, string text, GUIStyle style) => Draw("Box", r, text, style);
+		public static void Label (Rect r, string text, GUIStyle style) => Draw("Label", r, text, style);
 		public static bool Button (Rect r, string text, GUIStyle style) {
 			Draw("Button", r, text, style);
 			return Engine.click is Vector3 c && c.x >= r.x && c.x < r.x + r.width && c.y >= r.y && c.y < r.y + r.height;
