@@ -329,8 +329,6 @@ public class GameController : MonoBehaviour {
 
 	public void OnGUI () {
 	
-		bool hack = true; //mortally stupid hack to work around unityscript bu (screw you for trying to debug this you filthy heathen)
-		
 		if(gameState == "paused" || gameState == "play") { //in game GUI
 		
 			if(GUI.Button(new Rect(Screen.width-210.1f*Screen.width/2048, 9.4f*Screen.height/1536, 191*Screen.width/2048, 188*Screen.height/1536), "", pauseButtonStyle)) {
@@ -367,9 +365,8 @@ public class GameController : MonoBehaviour {
 				GUI.Box(new Rect(0,0,Screen.width, Screen.height), "", hitIndicator);
 			}
 			
-			int alpha2 = 1;
 			alpha = GUI.color;
-			alpha.a = alpha2;
+			alpha.a = 1;
 			GUI.color = alpha;
 			if(gameState == "paused" || instructionsFadeTime > 0) GUI.Box(new Rect(0,0,Screen.width, Screen.height), "", instructionsStyle);
 			
@@ -405,7 +402,7 @@ public class GameController : MonoBehaviour {
 			
 
 
-			if(displayLabel == hack) GUI.Label(new Rect(656*Screen.width/1024, 498*Screen.height/768, 200*Screen.width/1024f, 60*Screen.width/1024f), " "+score, customScoreLabel);
+			if(displayLabel) GUI.Label(new Rect(656*Screen.width/1024, 498*Screen.height/768, 200*Screen.width/1024f, 60*Screen.width/1024f), " "+score, customScoreLabel);
 			
 			GUI.Label(new Rect(656*Screen.width/1024, 368*Screen.height/768, 200*Screen.width/1024f, 60*Screen.width/1024f), " "+highScore, customScoreLabel);
 			
