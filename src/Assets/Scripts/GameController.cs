@@ -313,9 +313,6 @@ public class GameController : MonoBehaviour {
 		
 		AppLovin.ShowInterstitial();
 		
-		if(score == 0) score = 0;
-		if(highScore == 0) highScore = 0;
-		
 	}
 	
 	//function that finds a transform of an object by name
