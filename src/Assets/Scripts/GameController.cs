@@ -252,7 +252,7 @@ public class GameController : MonoBehaviour {
 	public void SpawnEnemy() {
 		Transform spawnPoint = FindSpawnPoint();
 		Transform enemyType = enemyPrefabs[Random.Range(0,enemyPrefabs.Length)]; //randomly select which enemy to spawn
-		if (enemyType.tag == "enemy") spawnPoint = FindCarSpawnPoint(); //spawn at differnt points depending on enemy type
+		if (enemyType.tag == "enemy") spawnPoint = FindCarSpawnPoint(); //spawn at different points depending on enemy type
 		Transform enemyObject = (Transform)Instantiate(enemyType, spawnPoint.position, transform.rotation);
 		enemies.Add(enemyObject);
 	}
@@ -318,8 +318,8 @@ public class GameController : MonoBehaviour {
 	//function that finds a transform of an object by name
 	public static Transform FindTransform(Transform parent, string name) {
 		if (parent.name == name) return parent;
-		Component[] trans = parent.GetComponentsInChildren(typeof(Transform));
-		foreach (Transform i in trans) if (i.name == name) return i; //see if there is a transform whose name is name
+		Component[] children = parent.GetComponentsInChildren(typeof(Transform));
+		foreach (Transform child in children) if (child.name == name) return child; //see if there is a transform whose name is name
 		return null;
 	}
 	
